@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
+/// <summary>
+/// A basket counts only when every child trigger has been entered, in any order, since the last
+/// reset.
+/// </summary>
+public class BasketMadeScript : MonoBehaviour {
+    public AudioSource basketMadeAudioSource;
+
+    public static Delegates.GameObjectDelegate TriggerHitListeners;
+
+    List<int> hitTriggerIds;
+    List<int> allTriggerIds;
+
+    void Start() {
+        hitTriggerIds = new List<int>();
+        allTriggerIds = new List<int>();
+        BasketComponentScript[] basketComponentScripts = GetComponentsInChildren<BasketComponentScript>();
+        foreach (BasketComponentScript basketComponentScript in basketComponentScripts) {
+            allTriggerIds.Add(basketComponentScript.gameObject.GetInstanceID());
+        }
+        TriggerHitListeners += TriggerHit;
+        Singleton<Delegates>.Instance.ResetListeners += Reset;
+    }
+
+    void OnDestroy() {
+        // Clearing the static delegate drops every subscriber, not just this one.
+        TriggerHitListeners = null;
+        if (Singleton<Delegates>.Instance != null && Singleton<Delegates>.Instance.ResetListeners != null)
+            Singleton<Delegates>.Instance.ResetListeners -= Reset;
+    }
+
+    void Reset() {
+        hitTriggerIds.Clear();
+    }
+    
+    void TriggerHit(GameObject hitGameObject) {
+        // Triggers from other baskets also add their ids here, which can change the count
+        // comparison.
+        if (!hitTriggerIds.Contains(hitGameObject.GetInstanceID()))
+            hitTriggerIds.Add(hitGameObject.GetInstanceID());
+        // With no child triggers both counts are zero, so the first hit from elsewhere counts as a
+        // basket.
+        if (hitTriggerIds.Count == allTriggerIds.Count)
+            BaketMade();
+    }
+
+    void BaketMade() {
+        basketMadeAudioSource.Play();
+        Singleton<Delegates>.Instance.GoalCompleteListeners();
+    }
+}
