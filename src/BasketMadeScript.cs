@@ -26,8 +26,7 @@ public class BasketMadeScript : MonoBehaviour {
     }
 
     void OnDestroy() {
-        // Clearing the static delegate drops every subscriber, not just this one.
-        TriggerHitListeners = null;
+        TriggerHitListeners -= TriggerHit;
         if (Singleton<Delegates>.Instance != null && Singleton<Delegates>.Instance.ResetListeners != null)
             Singleton<Delegates>.Instance.ResetListeners -= Reset;
     }
@@ -37,12 +36,11 @@ public class BasketMadeScript : MonoBehaviour {
     }
     
     void TriggerHit(GameObject hitGameObject) {
-        // Triggers from other baskets also add their ids here, which can change the count
-        // comparison.
+        // Triggers of other baskets are not counted.
+        if (!allTriggerIds.Contains(hitGameObject.GetInstanceID()))
+            return;
         if (!hitTriggerIds.Contains(hitGameObject.GetInstanceID()))
             hitTriggerIds.Add(hitGameObject.GetInstanceID());
-        // With no child triggers both counts are zero, so the first hit from elsewhere counts as a
-        // basket.
         if (hitTriggerIds.Count == allTriggerIds.Count)
             BaketMade();
     }

@@ -499,9 +499,9 @@ public class ProgrammingUI : MonoBehaviour {
         text.text = scriptTitle;
 
         string buttonText = text.text;
-        if (buttonText != ScriptManager.Instance.scriptCache.ComponentName(selectedGameObject, titleIndex) || codeWindowText.text != ScriptManager.Instance.scriptCache.ComponentCode(selectedGameObject, titleIndex) || ScriptManager.Instance.scriptCache.ComponentHasChanged(selectedGameObject, titleIndex)) {
-            // An asterisk marks a title whose cached state differs from the editor or is reported
-            // as changed.
+        if (buttonText != ScriptManager.Instance.scriptCache.ComponentName(selectedGameObject, titleIndex) || (titleIndex == currentIndex && codeWindowText.text != ScriptManager.Instance.scriptCache.ComponentCode(selectedGameObject, titleIndex)) || ScriptManager.Instance.scriptCache.ComponentHasChanged(selectedGameObject, titleIndex)) {
+            // An asterisk marks a title whose cached state is reported as changed, or, for the
+            // current script, differs from the editor.
             buttonText += '*';
         }
         text.text = buttonText;

@@ -67,7 +67,8 @@ public class ScriptCache {
 	public void AnnounceScriptsLoaded(){
 		// Announce all scripts loaded
 		foreach (string gameObjectName in savedComponentFileNames.Keys)
-			Singleton<Delegates>.Instance.GameObjectScriptsUpdatedListeners.Invoke (gameObjectName, componentFileNames [gameObjectName].ToArray (), componentCodes [gameObjectName].ToArray ());
+			if (Singleton<Delegates>.Instance.GameObjectScriptsUpdatedListeners != null)
+				Singleton<Delegates>.Instance.GameObjectScriptsUpdatedListeners.Invoke (gameObjectName, componentFileNames [gameObjectName].ToArray (), componentCodes [gameObjectName].ToArray ());
 	}
 
 	/// <summary>
@@ -216,8 +217,12 @@ public class ScriptCache {
 		componentFileNames [gameObjectName].RemoveAt(index);
 		componentCodes [gameObjectName].RemoveAt (index);
 
-		// Listeners are told only when a file on disk was removed; deleting an unsaved script is
-		// silent.
+		if (Singleton<Delegates>.Instance.GameObjectScriptsPreparingToUpdateListeners != null)
+			Singleton<Delegates>.Instance.GameObjectScriptsPreparingToUpdateListeners (gameObjectName);
+		if (Singleton<Delegates>.Instance.GameObjectScriptsUpdatedListeners != null)
+			Singleton<Delegates>.Instance.GameObjectScriptsUpdatedListeners (gameObjectName, componentFileNames [gameObjectName].ToArray (), componentCodes [gameObjectName].ToArray ());
+
+		// Saved listeners are told only when a file on disk was removed.
 		if (fileNameDeleted.Length > 0) {
 			if (Singleton<Delegates>.Instance.GameObjectScriptsSavedListeners != null)
 				Singleton<Delegates>.Instance.GameObjectScriptsSavedListeners (gameObjectName);
@@ -300,6 +305,7 @@ public class ScriptCache {
 		return ConvertFileNameToComponentName (componentFileNames [selectedGameObject.name] [index]);
 	}
 	public string ComponentCode(GameObject selectedGameObject, int index){
+		if (index >= ComponentCount (selectedGameObject)) { return string.Empty; }
 		return componentCodes [selectedGameObject.name] [index];
 	}
 
@@ -340,6 +346,7 @@ public class ScriptCache {
 	}
 	
 	public void SetComponentCode(GameObject selectedGameObject, int index, string code){
+		if (index >= ComponentCount (selectedGameObject)) { return; }
 		if (code == componentCodes [selectedGameObject.name] [index]) { return; }
 		
 		if (Singleton<Delegates>.Instance.GameObjectScriptsPreparingToUpdateListeners != null)

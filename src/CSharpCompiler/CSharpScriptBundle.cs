@@ -34,8 +34,8 @@ namespace CSharpCompiler
 		}
 
 		protected override CompilerResults ImplementationSpecificCompile(CompilerParameters options){
-			// Returning null makes Compile skip logging and keep the previous assembly. Reload
-			// then recreates instances from that older assembly.
+			// Returning null makes Compile skip logging and leave no assembly, so Reload creates
+			// no instances.
 			if (filePaths.Length <= 0) return null;
 			var codeCompiler = new CodeCompiler();
 			return codeCompiler.CompileAssemblyFromFileBatch(options,filePaths);
@@ -94,6 +94,7 @@ namespace CSharpCompiler
 			options.GenerateInMemory = true;
 			options.ReferencedAssemblies.AddRange(assemblyReferences);
 			var results = ImplementationSpecificCompile(options);
+			assembly = null;
 			if (results == null) return;
 			foreach (CompilerError error in results.Errors)
 			{
