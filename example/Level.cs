@@ -26,7 +26,7 @@ public static class Level
 			GameObject root = Make("Benchmark03", null);
 			root.SetActive(false);
 			Benchmark03 benchmark = Make("Benchmark", root.transform, typeof(Benchmark03)).GetComponent<Benchmark03>();
-			benchmark.SpawnType = int.Parse(args[0 + 1]);
+			benchmark.SpawnType = int.Parse(args[1]);
 			benchmark.NumberOfNPC = int.Parse(args[2]);
 			benchmark.TheFont = new Font("Arial");
 			root.SetActive(true);
