@@ -120,7 +120,7 @@ public static class Level
 		}
 		switch (words[0]) {
 		case "click":
-			input = Send(argument, "OnMouseDown", ObjectNamed(argument)?.GetComponent<Collider>() != null);
+			input = Send(argument, "OnMouseDown");
 			break;
 		case "press":
 			input = Press(argument);
@@ -155,10 +155,10 @@ public static class Level
 				Player.Frame();
 			return true;
 		case "collide":
-			input = Send(argument, "OnCollisionEnter", true, new Collision());
+			input = Send(argument, "OnCollisionEnter", new Collision());
 			break;
 		case "trigger":
-			input = Send(argument, "OnTriggerEnter", true, ball.GetComponent<Collider>());
+			input = Send(argument, "OnTriggerEnter", ball.GetComponent<Collider>());
 			break;
 		case "screen":
 			PrintScreen();
@@ -178,13 +178,14 @@ public static class Level
 		return Player.Objects.FirstOrDefault(o => o.name == name && Player.IsActive(o));
 	}
 
-	static Action Send(string name, string message, bool delivered, params object[] args) {
+	// Mouse, collision and trigger messages reach only an object with a Collider, as in Unity.
+	static Action Send(string name, string message, params object[] args) {
 		GameObject target = ObjectNamed(name);
 		if (target == null) {
 			Console.WriteLine("No object " + name);
 			return null;
 		}
-		return () => { if (delivered) Player.Send(target, message, args); };
+		return () => { if (target.GetComponent<Collider>() != null) Player.Send(target, message, args); };
 	}
 
 	// A script button goes by its title, without a trailing *.
