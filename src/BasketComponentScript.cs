@@ -9,6 +9,7 @@ public class BasketComponentScript : MonoBehaviour {
     /// own child triggers.
     /// </summary>
     void OnTriggerEnter (Collider other){
-		BasketMadeScript.TriggerHitListeners(gameObject);
+		if (BasketMadeScript.TriggerHitListeners != null)
+			BasketMadeScript.TriggerHitListeners(gameObject);
     }
 }

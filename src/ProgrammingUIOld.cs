@@ -33,6 +33,8 @@ public class ProgrammingUIOld : MonoBehaviour
     private Vector2 codeScrollPosition;
     private Vector2 debugScrollPosition;
     private int currentIndex;
+    private Texture2D standardButtonBackground;
+    private Texture2D selectedButtonBackground;
 
     bool running = false;
 
@@ -48,6 +50,8 @@ public class ProgrammingUIOld : MonoBehaviour
 
         editorStyle.GetStyle("textarea").normal.background = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.75f));
         editorStyle.GetStyle("textarea").focused.background = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.75f));
+        standardButtonBackground = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.60f));
+        selectedButtonBackground = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.90f));
 
         // Subscribes, then applies the initial selection right away so the list is filled before
         // any selection event.
@@ -115,6 +119,8 @@ public class ProgrammingUIOld : MonoBehaviour
 
         ScriptManager.Instance.GameObjectSelected(selectedGameObject);
         currentIndex = 0;
+        editingTitleIndex = -1;
+        titleText = string.Empty;
 
         int scriptsCount = ScriptManager.Instance.scriptCache.ComponentCount(selectedGameObject);
 
@@ -187,8 +193,8 @@ public class ProgrammingUIOld : MonoBehaviour
 
         int scriptsCount = ScriptManager.Instance.scriptCache.ComponentCount(selectedGameObject);
 
-        // currentIndex equals the count while a new script is being named, and it is -1 after the
-        // last script is deleted. Either way the area shows empty text.
+        // currentIndex equals the count while a new script is being named, so the area shows empty
+        // text.
         bool validIndex = (currentIndex >= 0 && currentIndex < scriptsCount);
 
         string currentCode = string.Empty;
@@ -293,7 +299,7 @@ public class ProgrammingUIOld : MonoBehaviour
         GUILayout.BeginHorizontal();
 
         // Selection moves to the previous script and wraps to the last when the first is deleted.
-        // With none left the index becomes -1 and naming a new script starts.
+        // With none left the index becomes 0, the count, and naming a new script starts.
         if (GUILayout.Button("Delete", GetStandardButtonStyle()))
         {
             ScriptManager.Instance.Delete(selectedGameObject, currentIndex);
@@ -309,6 +315,7 @@ public class ProgrammingUIOld : MonoBehaviour
             if (scriptsCount <= 0)
             {
                 editingTitleIndex = 0;
+                currentIndex = 0;
             }
         }
 
@@ -316,11 +323,13 @@ public class ProgrammingUIOld : MonoBehaviour
         {
             ScriptManager.Instance.Save(selectedGameObject, currentIndex);
             ScriptManager.Instance.StopRunning();
+            running = false;
         }
         if (GUILayout.Button("Save All", GetStandardButtonStyle()))
         {
             ScriptManager.Instance.SaveAll();
             ScriptManager.Instance.StopRunning();
+            running = false;
         }
         // Empty label used as a gap between the save and run buttons.
         GUILayout.Label("     ", GetStandardButtonStyle());
@@ -329,6 +338,7 @@ public class ProgrammingUIOld : MonoBehaviour
         {
             ScriptManager.Instance.Reset();
             ScriptManager.Instance.StopRunning();
+            running = false;
             debugText = string.Empty;
         }
         if (GUILayout.Button("Run Once", GetStandardButtonStyle()))
@@ -411,7 +421,7 @@ public class ProgrammingUIOld : MonoBehaviour
                 if (currentIndex == i)
                 {
                     editingTitleIndex = i;
-                    titleText = buttonText;
+                    titleText = ScriptManager.Instance.scriptCache.ComponentName(selectedGameObject, i);
                 }
                 currentIndex = i;
             }
@@ -483,14 +493,14 @@ public class ProgrammingUIOld : MonoBehaviour
     private GUIStyle GetStandardButtonStyle()
     {
         GUIStyle style = editorStyle.GetStyle("button");
-        style.normal.background = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.60f));
+        style.normal.background = standardButtonBackground;
         return style;
     }
 
     private GUIStyle GetSelectedButtonStyle()
     {
         GUIStyle style = editorStyle.GetStyle("button");
-        style.normal.background = TextureHelper.MakeTexture(2, 2, new Color(0, 0, 0, 0.90f));
+        style.normal.background = selectedButtonBackground;
         return style;
     }
 }

@@ -116,7 +116,13 @@ public class ScriptCache {
 		if (Singleton<Delegates>.Instance.GameObjectScriptsPreparingToSaveListeners != null)
 			Singleton<Delegates>.Instance.GameObjectScriptsPreparingToSaveListeners (gameObjectName);
 
+		// A new name that differs only in letter case may be the saved file itself on a case-insensitive
+		// file system, so the saved file is moved to the new name first and not deleted after the write.
+		string savedPath = nameChanged ? Path.Combine (PathForGameObjectName (gameObjectName), savedComponentFileNames [gameObjectName] [index]) : path;
+		bool caseOnlyRename = nameChanged && string.Equals (savedPath, path, StringComparison.OrdinalIgnoreCase);
 		try {
+			if (caseOnlyRename && File.Exists (savedPath))
+				File.Move (savedPath, path);
 			File.WriteAllText (path, componentCodes [gameObjectName] [index]);
 		} catch (Exception ex) {
 			Singleton<Delegates>.Instance.NewErrorTextListeners ("Saving " + fileName + " Failed: Please wait a second and try again. Full error: (" + ex.Message + ")", true, true);
@@ -124,7 +130,7 @@ public class ScriptCache {
 		}
 
 		// At this point the save is successful so change the old file name if it has changed
-		if (nameChanged) {
+		if (nameChanged && !caseOnlyRename) {
 			string oldFileName = savedComponentFileNames [gameObjectName] [index];
 			string oldPath = Path.Combine (PathForGameObjectName (gameObjectName), oldFileName);
 			try {
@@ -144,12 +150,16 @@ public class ScriptCache {
 
 		// Update the old file information to save the new code and change the file name (if the name changed but the old file name was deleted above)
 		int savedComponentNamesCount = savedComponentFileNames [gameObjectName].Count;
-		// Indexes beyond the saved list are new scripts and get appended; this keeps both lists
-		// index-aligned only if scripts are saved in order.
+		// Indexes beyond the saved list are new scripts and get appended; unsaved scripts before
+		// them hold their places with null, so both lists stay index-aligned.
 		if (index < savedComponentNamesCount) {
 			savedComponentFileNames [gameObjectName] [index] = componentFileNames [gameObjectName] [index];
 			savedComponentCodes [gameObjectName] [index] = componentCodes [gameObjectName] [index];
 		} else {
+			while (savedComponentFileNames [gameObjectName].Count < index) {
+				savedComponentFileNames [gameObjectName].Add (null);
+				savedComponentCodes [gameObjectName].Add (null);
+			}
 			savedComponentFileNames [gameObjectName].Add (componentFileNames [gameObjectName] [index]);
 			savedComponentCodes [gameObjectName].Add (componentCodes [gameObjectName] [index]);
 		}
@@ -193,16 +203,17 @@ public class ScriptCache {
 	void Delete (string gameObjectName, int index){
 		string fileNameDeleted = string.Empty;
 		int savedCount = savedComponentFileNames.ContainsKey (gameObjectName) ? savedComponentFileNames [gameObjectName].Count : 0;
-		// If this is a saved file then delete the file
+		// If this is a saved file then delete the file; an unsaved script's place holds null
 		if (index < savedCount) {
-			fileNameDeleted = savedComponentFileNames [gameObjectName] [index];
+			fileNameDeleted = savedComponentFileNames [gameObjectName] [index] ?? string.Empty;
 			string path = Path.Combine (PathForGameObjectName (gameObjectName), fileNameDeleted);
 
 			if (Singleton<Delegates>.Instance.GameObjectScriptsPreparingToSaveListeners != null)
 				Singleton<Delegates>.Instance.GameObjectScriptsPreparingToSaveListeners (gameObjectName);
 
 			try {
-				File.Delete (path);
+				if (fileNameDeleted.Length > 0)
+					File.Delete (path);
 			} catch (Exception ex) {
 				Singleton<Delegates>.Instance.NewErrorTextListeners ("Deleting " + fileNameDeleted + " Failed: Please wait a second and try again. Full error: (" + ex.Message + ")", true, true);
 				return;
@@ -320,7 +331,8 @@ public class ScriptCache {
 		// -1 makes any index count as out of range when nothing is saved, so the name can never
 		// count as changed.
 		int componentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;
-		return index < componentNamesCount && (savedComponentFileNames[gameObjectName][index] != componentFileNames[gameObjectName][index]);
+		// A null saved name holds the place of a script not yet saved.
+		return index < componentNamesCount && savedComponentFileNames[gameObjectName][index] != null && (savedComponentFileNames[gameObjectName][index] != componentFileNames[gameObjectName][index]);
 	}
 	bool FileContentsChanged(string gameObjectName, int index) {
 		int componentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;

@@ -133,6 +133,16 @@ public class LevelTests : IDisposable
 	}
 
 	[Fact]
+	public void TypesThatCannotBeCreatedAreSkippedAndTheRestStillRun() {
+		Load();
+		string code = "using UnityEngine; public interface IScore { } public class Hello : MonoBehaviour { System.Collections.IEnumerator Later() { yield return null; } void Start() { HotfixDebug.Log(\"one\"); } }";
+		string screen = Type("type Hello", "enter", "type " + code, "press Run", "frames 1");
+		Assert.DoesNotContain("Exception", screen);
+		Assert.Contains("Debug: one", screen);
+		Assert.Contains("scripts: Hello (enabled)", screen);
+	}
+
+	[Fact]
 	public void AScriptWithASyntaxErrorAddsNoComponentAndShowsItsErrorOnceAfterClearToo() {
 		Load();
 		string screen = Type("type Broken", "enter", "type public class Broken : UnityEngine.MonoBehaviour { void Start() { int x = 1 } }", "press Run");
@@ -169,6 +179,10 @@ public class LevelTests : IDisposable
 
 		Assert.Contains("Roll.cs Saved", Type("press Spin", "type Roll", "enter", "press Save All"));
 		Assert.Equal(new[] { "Roll.cs" }, Directory.GetFiles(path).Select(Path.GetFileName));
+
+		// Saved out of order, a new script keeps its file when the one before it is saved.
+		Type("press +", "type Second", "enter", "press +", "type Third", "enter", "press Save", "press Second", "press Save");
+		Assert.Equal(new[] { "Roll.cs", "Second.cs", "Third.cs" }, Directory.GetFiles(path).Select(Path.GetFileName).OrderBy(name => name));
 	}
 
 	[Fact]
@@ -227,6 +241,10 @@ public class LevelTests : IDisposable
 
 		UnityEngine.Object.DestroyImmediate(other);
 		Assert.Contains("Basket plays", Type("trigger Net"));
+
+		// With no basket left to hear it, a trigger is ignored.
+		UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType(typeof(BasketMadeScript)));
+		Assert.DoesNotContain("Exception", Type("trigger Rim"));
 	}
 
 	[Fact]

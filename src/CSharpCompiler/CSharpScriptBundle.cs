@@ -110,11 +110,13 @@ namespace CSharpCompiler
 		protected void CreateNewInstances(){
 			if (assembly == null) return;
 			// Every type in the compiled assembly, including nested ones, is passed to
-			// createInstance.
+			// createInstance, but for those that can't be created: interfaces, abstract and generic
+			// types, and types with no public parameterless constructor, such as an iterator's.
 			var types = assembly.GetTypes();
 			for (var i = 0; i < types.Length; i++)
 			{
 				var type = types[i];
+				if (type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(Type.EmptyTypes) == null) continue;
 				// ISynchronizeInvoke.Invoke blocks until the action has run on the target thread,
 				// so creation happens there in type order.
 				synchronizedInvoke.Invoke(new Action(()=>{
