@@ -132,9 +132,8 @@ public class ScriptCache {
 		// At this point the save is successful so change the old file name if it has changed
 		if (nameChanged && !caseOnlyRename) {
 			string oldFileName = savedComponentFileNames [gameObjectName] [index];
-			string oldPath = Path.Combine (PathForGameObjectName (gameObjectName), oldFileName);
 			try {
-				File.Delete (oldPath);
+				File.Delete (savedPath);
 			} catch (Exception ex) {
 				Singleton<Delegates>.Instance.NewErrorTextListeners ("Deleting " + oldFileName + " Failed: Please wait a second and try again. Full error: (" + ex.Message + ")", true, true);
 				// On this failure the new file already exists but the saved lists still hold the
