@@ -42,10 +42,10 @@ public class BasketMadeScript : MonoBehaviour {
         if (!hitTriggerIds.Contains(hitGameObject.GetInstanceID()))
             hitTriggerIds.Add(hitGameObject.GetInstanceID());
         if (hitTriggerIds.Count == allTriggerIds.Count)
-            BaketMade();
+            BasketMade();
     }
 
-    void BaketMade() {
+    void BasketMade() {
         basketMadeAudioSource.Play();
         Singleton<Delegates>.Instance.GoalCompleteListeners();
     }
