@@ -248,9 +248,9 @@ public class ProgrammingUIOld : MonoBehaviour
             // Applies when the last 5 characters changed and the text now ends in a newline, i.e.
             // Enter at the end. It overrides the scroll set above. The length checks keep both
             // Substring calls in range.
-            if(currentCode.Length > 5 && newCode.Length > 5)
+            if(currentCode.Length > COMPARE_CHARACTERS_COUNT && newCode.Length > COMPARE_CHARACTERS_COUNT)
             {
-                if(currentCode.Substring(currentCode.Length - 5) != newCode.Substring(newCode.Length - 5) &&
+                if(currentCode.Substring(currentCode.Length - COMPARE_CHARACTERS_COUNT) != newCode.Substring(newCode.Length - COMPARE_CHARACTERS_COUNT) &&
                     newCode.Substring(newCode.Length - 1) == "\n")
                 {
                     GUIStyle style = editorStyle.GetStyle("textarea");
@@ -442,8 +442,8 @@ public class ProgrammingUIOld : MonoBehaviour
         {
             // True for renaming an existing script, false when adding. When renaming, the field is
             // drawn beside the list row rather than over it.
-            bool pressedAddButton = editingTitleIndex != scriptsCount;
-            if (pressedAddButton)
+            bool renamingScript = editingTitleIndex != scriptsCount;
+            if (renamingScript)
             {
                 x += BUTTON_WIDTH + BUTTON_SPACING;
             }
@@ -472,7 +472,7 @@ public class ProgrammingUIOld : MonoBehaviour
                     return;
                 }
 
-                if (pressedAddButton)
+                if (renamingScript)
                 {
                     ScriptManager.Instance.scriptCache.SetComponentName(selectedGameObject, currentIndex, titleText);
                 }
