@@ -329,14 +329,14 @@ public class ScriptCache {
 	bool FileNameChanged(string gameObjectName, int index) {
 		// -1 makes any index count as out of range when nothing is saved, so the name can never
 		// count as changed.
-		int componentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;
+		int savedComponentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;
 		// A null saved name holds the place of a script not yet saved.
-		return index < componentNamesCount && savedComponentFileNames[gameObjectName][index] != null && (savedComponentFileNames[gameObjectName][index] != componentFileNames[gameObjectName][index]);
+		return index < savedComponentNamesCount && savedComponentFileNames[gameObjectName][index] != null && (savedComponentFileNames[gameObjectName][index] != componentFileNames[gameObjectName][index]);
 	}
 	bool FileContentsChanged(string gameObjectName, int index) {
-		int componentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;
+		int savedComponentNamesCount = savedComponentFileNames.ContainsKey(gameObjectName) ? savedComponentFileNames [gameObjectName].Count : -1;
 		// With nothing saved the count is -1, so every index counts as new content.
-		return index >= componentNamesCount || (savedComponentCodes[gameObjectName][index] != componentCodes[gameObjectName][index]);
+		return index >= savedComponentNamesCount || (savedComponentCodes[gameObjectName][index] != componentCodes[gameObjectName][index]);
 	}
 	
 	public void SetComponentFileName(GameObject selectedGameObject, int index, string fileName){
