@@ -457,15 +457,15 @@ public class ProgrammingUI : MonoBehaviour {
     private void AddNewScriptButton() {
         // Script buttons are clones of the plus button. The clone takes the plus button's spot and
         // its listeners are replaced, so it selects a script rather than adding one.
-        GameObject newPlusButton = Instantiate(plusButton.gameObject, Vector3.zero, Quaternion.identity);
-        newPlusButton.transform.SetParent(plusButton.parent, false);
-        Button plusButtonButton = newPlusButton.GetComponent<Button>();
-        plusButtonButton.onClick.RemoveAllListeners();
-        plusButtonButton.onClick.AddListener(ScriptButtonPressed);
-        RectTransform plusButtonRectTransform = (RectTransform)newPlusButton.transform;
-        plusButtonRectTransform.anchoredPosition = plusButton.anchoredPosition;
-        plusButtonRectTransform.localScale = plusButton.localScale;
-        scriptButtons.Add(plusButtonRectTransform);
+        GameObject newScriptButton = Instantiate(plusButton.gameObject, Vector3.zero, Quaternion.identity);
+        newScriptButton.transform.SetParent(plusButton.parent, false);
+        Button scriptButton = newScriptButton.GetComponent<Button>();
+        scriptButton.onClick.RemoveAllListeners();
+        scriptButton.onClick.AddListener(ScriptButtonPressed);
+        RectTransform scriptButtonRectTransform = (RectTransform)newScriptButton.transform;
+        scriptButtonRectTransform.anchoredPosition = plusButton.anchoredPosition;
+        scriptButtonRectTransform.localScale = plusButton.localScale;
+        scriptButtons.Add(scriptButtonRectTransform);
         // The plus button and the name field move down one slot for each button added.
         plusButton.anchoredPosition -= new Vector2(0, plusButton.sizeDelta.y + MIN_BUTTON_SPACING);
         inputField.GetComponent<RectTransform>().anchoredPosition = plusButton.anchoredPosition;
